@@ -270,8 +270,8 @@ public class DiceManager : MonoBehaviour {
 		foreach (Transform t in dieHold.transform) {
 			Destroy(t.gameObject);
 		}
-		Dice.Clear();
 		SaveDieLoad();
+		Dice.Clear();
 		LoadDice();
 	}
 

@@ -344,11 +344,11 @@ public class GUIManager : MonoBehaviour {
 
 	public void EnableShakeSound(bool enable) {
 		AppManager.ShakeSoundOn = enable;
-		// Unlike SetShakeSound, this plays a click when enabling, whether or not button sounds are
-		// on.
+		// Unlike SetShakeSound, this plays a click when enabling, if button sounds are on.
 		if(enable)
 		{
-			_audio.PlayOneShot(ClickSound);
+			if(AppManager.ButtonSoundOn)
+				_audio.PlayOneShot(ClickSound);
 			PlayerPrefs.SetString("SSnd", "true");
 		}
 		else
@@ -368,9 +368,8 @@ public class GUIManager : MonoBehaviour {
 		ExitPanel.GetComponent<Animator>().SetTrigger("PanelEnter");
 		if(AppManager.ButtonSoundOn)
 			_audio.PlayOneShot(ClickSound);
-		// This ends the handler not busy while the exit panel is open, so other buttons stay
-		// active behind it. State Leaving is what marks the prompt.
-		_isBusy = false;
+		// The entry clicks stay held back while the exit prompt is up; ExitNoClick frees them.
+		_isBusy = true;
 	}
 	
 	public void ExitYesClick() {
