@@ -225,7 +225,8 @@ public class GameScene {
 		Component control = null;
 		if (word.Length == 0)
 			return true;
-		if (word.Length > 1 && word[0] != "tap" && word[0] != "wait" && word[0] != "remove" && (!Controls.TryGetValue(word[1], out control) || !Visible(word[1]))) {
+		bool onControl = word[0] == "press" || word[0] == "slide" || word[0] == "toggle";
+		if (onControl && (!Controls.TryGetValue(word[1], out control) || !Visible(word[1]))) {
 			Console.WriteLine("no " + word[1] + " on the screen");
 			return true;
 		}
