@@ -146,21 +146,27 @@ public class GUIManager : MonoBehaviour {
 
     /// <summary>
     /// Stores the chosen table and copies the sprite regions into new textures so the meshes can
-    /// use them as mainTexture. Each call allocates new Texture2D objects, and the earlier ones are
-    /// not destroyed here.
+    /// use them as mainTexture. Each call allocates new Texture2D objects and destroys the earlier
+    /// ones.
     /// </summary>
     private void ApplyTableTheme()
     {
         PlayerPrefs.SetInt("ctbl", TableSelectIndex);
         Sprite sourceSprite = TableSprites[TableSelectIndex];
-        Texture2D tableTexture = new Texture2D((int)sourceSprite.textureRect.width, (int)sourceSprite.textureRect.height);
+        if (_tableTexture != null)
+        {
+            Destroy(_tableTexture);
+            Destroy(_prevBoardTexture);
+            Destroy(_rollBoxTexture);
+        }
+        _tableTexture = new Texture2D((int)sourceSprite.textureRect.width, (int)sourceSprite.textureRect.height);
         var pixels = sourceSprite.texture.GetPixels((int)sourceSprite.textureRect.x, (int)sourceSprite.textureRect.y, (int)sourceSprite.textureRect.width, (int)sourceSprite.textureRect.height);
         // The table sprite's first pixel (bottom-left of its rect) gives the tint for the roll box
         // and preview board, so their colour follows each table image. GetPixels requires the
         // source textures to be readable.
         Color bevelColor = pixels[0];
-        tableTexture.SetPixels(pixels);
-        tableTexture.Apply();
+        _tableTexture.SetPixels(pixels);
+        _tableTexture.Apply();
 
         _prevBoardTexture = new Texture2D((int)PreviewBoardSprite.textureRect.width, (int)PreviewBoardSprite.textureRect.height);
         pixels = PreviewBoardSprite.texture.GetPixels((int)PreviewBoardSprite.textureRect.x, (int)PreviewBoardSprite.textureRect.y, (int)PreviewBoardSprite.textureRect.width, (int)PreviewBoardSprite.textureRect.height);
@@ -172,7 +178,7 @@ public class GUIManager : MonoBehaviour {
         _rollBoxTexture.SetPixels(pixels);
         _rollBoxTexture.Apply();
 
-        Table.GetComponent<Renderer>().material.mainTexture = tableTexture;
+        Table.GetComponent<Renderer>().material.mainTexture = _tableTexture;
         RollBox.GetComponent<Renderer>().material.mainTexture = _rollBoxTexture;
         RollBox.GetComponent<Renderer>().material.color = bevelColor;
 
@@ -512,6 +518,8 @@ public class GUIManager : MonoBehaviour {
             _audio.PlayOneShot(ClickSound);
         //Apply
         ApplyColor();
+        // Saved before the step, so UpdateColorControls reads the colours just applied.
+        DiceManagerObj.GetComponent<DiceManager>().SaveDieColors();
 
         //Step up
         _dieSelectIndex++;
@@ -522,7 +530,6 @@ public class GUIManager : MonoBehaviour {
         UpdateColorControls();
         // The index is 0-based, but the label shows it 1-based: index 0 displays as "1".
         DieSelectIndexLabel.text = (_dieSelectIndex + 1).ToString();
-        DiceManagerObj.GetComponent<DiceManager>().SaveDieColors();
 
     }
 
@@ -532,6 +539,7 @@ public class GUIManager : MonoBehaviour {
             _audio.PlayOneShot(ClickSound);
         //Apply
         ApplyColor();
+        DiceManagerObj.GetComponent<DiceManager>().SaveDieColors();
         //Step down
         _dieSelectIndex--;
         //check up/down colours
@@ -540,7 +548,6 @@ public class GUIManager : MonoBehaviour {
         //Update ui text
         UpdateColorControls();
         DieSelectIndexLabel.text = (_dieSelectIndex + 1).ToString();
-        DiceManagerObj.GetComponent<DiceManager>().SaveDieColors();
 
     }
 

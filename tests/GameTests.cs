@@ -164,6 +164,9 @@ public class GameTests {
 		Said("press DieColors", "toggle ApplyAll off", "press DieSelectUp", "slide BodBlue 0", "press ColorsOK");
 		Assert.Equal(0f, GameScene.BodyColor(_scene.DiceList()[1]).b);
 		Assert.Equal(1f, GameScene.BodyColor(_scene.DiceList()[0]).b);
+
+		Said("press DieColors", "toggle ApplyAll on", "slide BodGreen 0.3", "press DieSelectDown", "press ColorsOK");
+		Assert.Equal(0.3f, GameScene.BodyColor(_scene.DiceList()[5]).g);
 	}
 
 	[Fact]
