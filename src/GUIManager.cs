@@ -394,9 +394,8 @@ public class GUIManager : MonoBehaviour {
 
 	public void ColorSlidersChanged() {
 		// AppState is set to Loading first thing in Awake, so slider changes fired while Awake
-		// restores saved values are ignored here. This check relies on Loading being the enum's
-		// zero value.
-		if(AppManager.AppState == 0) return;
+		// restores saved values are ignored here.
+		if(AppManager.AppState == AppManager.AppStates.Loading) return;
         UpdatePreviewColors();
 	}
 
