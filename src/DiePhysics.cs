@@ -73,8 +73,8 @@ public class DiePhysics : MonoBehaviour {
 			rotateZ = Random.Range(-launchRotateRange, launchRotateRange);
 			GetComponent<Rigidbody>().AddTorque(rotateX, rotateY, rotateZ);
 			// During the shake tip the force is 1.5 times larger, so 500 becomes 750.
-			float num = AppManager.AppState == AppManager.AppStates.ShakeTipRolling ? this.launchForce * 1.5f : this.launchForce;
-			GetComponent<Rigidbody>().AddForce(direction * num);
+			float force = AppManager.AppState == AppManager.AppStates.ShakeTipRolling ? launchForce * 1.5f : launchForce;
+			GetComponent<Rigidbody>().AddForce(direction * force);
         }
     }
 
@@ -126,16 +126,16 @@ public class DiePhysics : MonoBehaviour {
 	public int CalcSideUp() {
 		float highestSide = -5;
 		int ret = 0;
-		string count = string.Empty;
+		string topSide = string.Empty;
 		// Picks the child side with the highest world y. Children lying below y = -5 are never
 		// chosen.
 		foreach(Transform side in transform) {
 			if(side.position.y > highestSide) {
-				count = side.name;
+				topSide = side.name;
 				highestSide = side.position.y;
 			}
 		}
-		switch(count) {
+		switch(topSide) {
 			case "Heads":
 			ret = 1;
 			break;
@@ -144,13 +144,13 @@ public class DiePhysics : MonoBehaviour {
 			ret = 0;
 			break;
 			
-			// Numeric child names give their own value. int.TryParse sets num to 0 when parsing
-			// fails, so an unreadable name returns 0, the same as Tails.
+			// Numeric child names give their own value. int.TryParse sets sideValue to 0 when
+			// parsing fails, so an unreadable name returns 0, the same as Tails.
 			default:
-			int num = -1;
-			int.TryParse(count, out num);
-			if(num != -1) {
-				ret = num;
+			int sideValue = -1;
+			int.TryParse(topSide, out sideValue);
+			if(sideValue != -1) {
+				ret = sideValue;
 			}
 			break;
 		}
