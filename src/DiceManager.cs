@@ -288,7 +288,7 @@ public class DiceManager : MonoBehaviour {
 	}	
 
 	public void AddDie(string dieType, bool enabled) {
-		GameObject newDie = Instantiate(GameDieObject, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject newDie = Instantiate(GameDieObject, Vector3.zero, Quaternion.identity);
 		DieManager nD = newDie.GetComponent<DieManager>();
 		if (Dice == null) {
 			Dice = new List<DieManager>();

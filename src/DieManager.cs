@@ -55,7 +55,7 @@ public class DieManager : MonoBehaviour {
 		// Preview slots are spaced along x by index, e.g. ID 3 sits at base x plus 3 spacings.
 		_prevHolderPosition.x = _diceMgr.PreviewObjectsPosition.x + (id * _diceMgr.PreviewObjectsSpacing);
 		
-		_previewObject = Instantiate(_diceMgr.DiePreviewObject, _prevHolderPosition, Quaternion.identity) as GameObject;
+		_previewObject = Instantiate(_diceMgr.DiePreviewObject, _prevHolderPosition, Quaternion.identity);
 		_previewObject.name = "PreviewSlot-" + id;
 		_previewObject.transform.parent = transform;
 
@@ -83,36 +83,36 @@ public class DieManager : MonoBehaviour {
 		// D6. Types shorter than three characters throw.
 		switch (dietype.Substring(0, 3)) {
 		case "D2D":
-			_die = Instantiate(_diceMgr.D2DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D2DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D2DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D2DPreviewDie);
 			break;
 		case "D4D":
-			_die = Instantiate(_diceMgr.D4DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D4DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D4DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D4DPreviewDie);
 			break;
 		case "D6D":
-			_die = Instantiate(_diceMgr.D6DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D6DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D6DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D6DPreviewDie);
 			break;
 		case "D8D":
-			_die = Instantiate(_diceMgr.D8DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D8DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D8DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D8DPreviewDie);
 			break;
 		case "D10":
-			_die = Instantiate(_diceMgr.D10DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D10DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D10DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D10DPreviewDie);
 			break;
 		case "D12":
-			_die = Instantiate(_diceMgr.D12DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D12DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D12DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D12DPreviewDie);
 			break;
 		case "D20":
-			_die = Instantiate(_diceMgr.D20DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D20DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D20DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D20DPreviewDie);
 			break;
 		case "D99":
-			_die = Instantiate(_diceMgr.D99DDie, _dieStartPosition, Quaternion.identity) as GameObject;
-			_previewDie = Instantiate(_diceMgr.D99DPreviewDie) as GameObject;
+			_die = Instantiate(_diceMgr.D99DDie, _dieStartPosition, Quaternion.identity);
+			_previewDie = Instantiate(_diceMgr.D99DPreviewDie);
 			break;
 		}
 
